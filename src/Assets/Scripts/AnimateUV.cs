@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class AnimateUV : MonoBehaviour
+{
+    public float scrollSpeed = 0.5f;
+
+    void Update ()
+    {
+    }
+}
