@@ -6,5 +6,6 @@ public class AnimateUV : MonoBehaviour
 
     void Update ()
     {
+        GetComponent<Renderer>().material.mainTextureOffset = new Vector2(Time.time * scrollSpeed, 0);
     }
 }

@@ -33,7 +33,7 @@ public class PiecesController : MonoBehaviour
 
     void Update()
     {
-        if (GridController.instance.currentPiece != null && GridController.instance.currentPiece.pState == BlockState.Idle && Input.touchCount > 0)
+        if (GridController.instance.currentPiece != null && GridController.instance.currentPiece.pState == PieceBehaviour.PieceState.Rotating && Input.touchCount > 0)
         {
             if (Input.GetTouch(0).phase == TouchPhase.Began)
             {

@@ -154,7 +154,7 @@ public class SmoothCamera : MonoBehaviour
     {
         pressTimer = 0f;
 
-        if (GridController.instance.currentPiece.pState == BlockState.Idle)
+        if (GridController.instance.currentPiece.pState == PieceBehaviour.PieceState.Rotating)
         {
             currentColumnID = GridController.instance.currentPiece.columnID;
         }
@@ -176,7 +176,7 @@ public class SmoothCamera : MonoBehaviour
     public void MoveLeft()
     {
         pressTimer = 0f;
-        if (GridController.instance.currentPiece.pState == BlockState.Idle)
+        if (GridController.instance.currentPiece.pState == PieceBehaviour.PieceState.Rotating)
         {
             currentColumnID = GridController.instance.currentPiece.columnID;
         }
@@ -235,7 +235,7 @@ public class SmoothCamera : MonoBehaviour
                 
                 float xMinCameraPos = Camera.main.transform.position.x - GridController.instance.blockSize.x/2;
                 float xMaxCameraPos = Camera.main.transform.position.x + GridController.instance.blockSize.x / 2;
-                if (GridController.instance.currentPiece.pState == BlockState.Idle)
+                if (GridController.instance.currentPiece.pState == PieceBehaviour.PieceState.Rotating)
                 {
                     BlockColumn col = GridController.instance.columns.Find(bc => bc.blocks[0].position.x > xMinCameraPos && bc.blocks[0].position.x < xMaxCameraPos);
                     if (col != null)
@@ -274,6 +274,17 @@ public class SmoothCamera : MonoBehaviour
 
     public void OnPress(bool press)
     {
+        if (press)
+        {
+            dragging = true;
+            currentXPosition = Camera.main.ScreenToWorldPoint(touchPosition).x;
+            centerXPosition = currentXPosition;
+        }
+        else
+        {
+            isDamping = true;
+            dragging = false;
+        }
     }
 
     public IEnumerator CenterOnBlock()
@@ -281,7 +292,7 @@ public class SmoothCamera : MonoBehaviour
         movingCamera = true;
 
         int currColumn = currentColumnID;
-        if (GridController.instance.currentPiece.pState == BlockState.Idle)
+        if (GridController.instance.currentPiece.pState == PieceBehaviour.PieceState.Rotating)
         {
             currColumn = GridController.instance.currentPiece.columnID;
         }
@@ -299,7 +310,7 @@ public class SmoothCamera : MonoBehaviour
             {
                 if (currColumn != GridController.instance.currentPiece.columnID)
                 {
-                    if (GridController.instance.currentPiece.pState == BlockState.Idle)
+                    if (GridController.instance.currentPiece.pState == PieceBehaviour.PieceState.Rotating)
                     {
                         StartCoroutine("CenterOnBlock");
                         yield break;
