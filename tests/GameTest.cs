@@ -60,10 +60,15 @@ public abstract class GameTest {
 		Grid.OnRecalculateTextureInRange(x, 1);
 	}
 
+	// Frames until done, for a minute at most.
+	protected static void RunUntil(Func<bool> done){
+		for(int i = 0; i < 3600 && !done(); i++) Player.Frame();
+	}
+
 	// A hole two deep just ahead of the character, then the game runs until it is lost.
 	protected static void Lose(){
 		SetTop(Character.columnID + 2, 2);
-		for(int i = 0; i < 600 && Game.gameState != GameController.GameState.Lost; i++) Player.Frame();
+		RunUntil(() => Game.gameState == GameController.GameState.Lost);
 		Player.Run(1.5f);
 	}
 }

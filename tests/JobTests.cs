@@ -49,8 +49,13 @@ public class JobTests : GameTest {
 		}
 		Vector3 top = preview.OrderBy(p => p.y).Last();
 		Assert.Same(Grid.currentTerrain.grass, Grid.columns[Mathf.RoundToInt(top.x / Grid.blockSize.x)].blocks[Top(Mathf.RoundToInt(top.x / Grid.blockSize.x))].sprite.GetComponent<SpriteRenderer>().sprite);
+		Assert.Contains(Player.objects, go => go.name == "landing_effect" && go.activeSelf);
+		piece = Grid.currentPiece;
+		Assert.Equal(column + 1, piece.columnID);
+		Do("drag 640 500 640 200");
+		Player.Run(1);
+		Assert.Equal(PieceBehaviour.PieceState.Finished, piece.pState);
 		Assert.NotSame(piece, Grid.currentPiece);
-		Assert.Equal(column + 1, Grid.currentPiece.columnID);
 	}
 
 	[Fact]
@@ -161,11 +166,13 @@ public class JobTests : GameTest {
 		Start();
 		ShopManager shop = ShopManager.instance;
 		shop.items.ForEach(i => i.unlocked = true);
+		SetTop(10, 2);
 		Do("click shopButton");
 		string screen = Do("wait 2");
 		Assert.Contains("skinName=\"Hopper\"", screen);
 		Assert.All(shop.items, i => Assert.True(i.trans.gameObject.activeSelf));
 		Assert.All(shop.items, i => Assert.Equal(Grid.columns[5].blocks[5].position.y - Grid.blockSize.y / 2, i.trans.position.y, 2));
+		Assert.Equal(4, Top(10));
 		Assert.Equal(shop.targetZoom, Camera.main.orthographicSize);
 		Do("drag 900 300 300 300");
 		ShopItem picked = shop.selectedItem;
@@ -200,14 +207,14 @@ public class JobTests : GameTest {
 		Assert.Contains("messageBody1=", Do("wait 5.5"));
 		Do("click applesButton");
 		HUDController hud = HUDController.instance;
-		while(hud.currentTutorial <= (int)TutorialBlock.TutorialStep.Vanish) Player.Frame();
+		RunUntil(() => hud.currentTutorial > (int)TutorialBlock.TutorialStep.Vanish);
 		int cameraColumn = SmoothCamera.instance.currentColumnID;
 		Assert.Contains(Grid.columns, c => Top(c.id) == 5);
 		Assert.DoesNotContain(Grid.columns, c => Top(c.id) < 4 || c.hasApple);
 		Player.Run(2);
 		Assert.Equal(cameraColumn, SmoothCamera.instance.currentColumnID);
 		Grid.vanishChance = 0;
-		while(hud.currentTutorial < 4) Player.Frame();
+		RunUntil(() => hud.currentTutorial == 4);
 		Assert.Equal(1, PlayerPrefs.GetInt("tutorialDone"));
 		Assert.Contains("messageBody4=", Do("wait 2"));
 		Assert.DoesNotContain("messageBody4=", Do("wait 8"));

@@ -70,6 +70,18 @@ public class RuleTests : GameTest {
 	}
 
 	[Fact]
+	public void PoolUsesARecycledItemAgain(){
+		Start();
+		Transform apple = PoolManager.Spawn("apple");
+		apple.GetComponent<PoolItem>().Recycle();
+		Assert.False(apple.gameObject.activeSelf);
+		Assert.Same(apple, PoolManager.Spawn("apple", Vector3.up));
+		Assert.True(apple.gameObject.activeSelf);
+		Assert.Equal(Vector3.up, apple.position);
+		Assert.NotSame(apple, PoolManager.Spawn("apple"));
+	}
+
+	[Fact]
 	public void BestScoreIsSavedOnlyWhenBeatenOutsideTheTutorial(){
 		PlayerPrefs.SetInt("bestScore", 5);
 		Play();

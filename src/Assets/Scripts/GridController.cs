@@ -101,7 +101,6 @@ public class GridController : MonoBehaviour {
 				block.sprite.GetComponent<BoxCollider2D>().enabled = true;
 				SpriteRenderer sr = block.sprite.GetComponent<SpriteRenderer>();
 				sr.color = Color.white;
-				sr.sortingOrder = 0;
 				bool top = y == tamY - 1 || !column.blocks[y + 1].busy;
 				sr.sprite = top ? currentTerrain.grass : currentTerrain.dirt;
 			}
