@@ -26,7 +26,8 @@ public static class Program {
 			case "click":
 			case "press":
 			case "release":
-				GameObject button = Player.objects.Find(go => go.name == words[1] && Shown(go) && go.GetComponent<BoxCollider>() != null && go.GetComponent<BoxCollider>().enabled);
+				// a held button is let go of even when it has left the screen
+				GameObject button = Player.objects.Find(go => go.name == words[1] && (words[0] == "release" || Shown(go) && go.GetComponent<BoxCollider>() != null && go.GetComponent<BoxCollider>().enabled));
 				if(button == null) return "no button " + words[1] + " on screen";
 				if(words[0] != "release") button.SendMessage("OnPress", true);
 				if(words[0] == "click") button.SendMessage("OnClick");

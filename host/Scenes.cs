@@ -67,7 +67,8 @@ public static class Scenes {
 	static void Game(){
 		GameObject mainCamera = Obj("MainCamera");
 		mainCamera.tag = "MainCamera";
-		mainCamera.transform.position = new Vector3(0, 7.5f, -10);
+		// where SmoothCamera.SetInitCamera puts it: column 9 of GridController's grid
+		mainCamera.transform.position = new Vector3(9 * 1.28f, 7.5f, -10);
 		Camera camera = mainCamera.AddComponent<Camera>();
 		camera.orthographicSize = 6.5f;
 		SmoothCamera smoothCamera = mainCamera.AddComponent<SmoothCamera>();
