@@ -58,6 +58,20 @@ public class RuleTests : GameTest {
 		Assert.False(Grid.columns[31].blocks[5].busy);
 	}
 
+	// Stacks higher than the screen shows: each piece still lands on top and adds all four of its blocks.
+	[Fact]
+	public void PiecesDroppedOnOneColumnStackOnEachOther(){
+		Play();
+		for(int top = 8; top <= 16; top += 4){
+			Aim(30, new int[,] { { 1, 1, 1, 1 } });
+			int busy = Grid.columns.Sum(c => c.blocks.Count(b => b.busy));
+			Do("click setPieceButton");
+			Player.Run(1);
+			Assert.Equal(busy + 4, Grid.columns.Sum(c => c.blocks.Count(b => b.busy)));
+			Assert.Equal(top, Top(30));
+		}
+	}
+
 	[Fact]
 	public void PieceOverTheCharacterIsRefused(){
 		Play();

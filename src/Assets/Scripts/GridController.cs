@@ -6,7 +6,8 @@ public class GridController : MonoBehaviour {
 	public static GridController instance;
 
 	public int tamX = 400;
-	public int tamY = 12;
+	// Pieces are made at row tamY - 4: above the rows that the camera shows (up to 11) and the pieces stacked on them.
+	public int tamY = 24;
 	public Vector3 origin;
 	public Vector2 blockSize = new Vector2(1.28f, 1.28f);
 	public float cameraBlockSize = 14;
