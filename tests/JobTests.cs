@@ -205,6 +205,9 @@ public class JobTests : GameTest {
 		Grid.appleChance = 1;
 		Do("click playButton");
 		Assert.Contains("messageBody1=", Do("wait 5.5"));
+		// before the set-piece step a swipe down leaves the piece where it is
+		Do("drag 640 500 640 200");
+		Assert.Equal(PieceBehaviour.PieceState.Rotating, Grid.currentPiece.pState);
 		Do("click applesButton");
 		HUDController hud = HUDController.instance;
 		RunUntil(() => hud.currentTutorial > (int)TutorialBlock.TutorialStep.Vanish);
@@ -246,6 +249,17 @@ public class JobTests : GameTest {
 		Assert.True(Player.objects.Count(go => (go.name == "cloud" || go.name == "bird") && go.activeSelf) > details);
 		Material sky = GameObject.Find("sky").GetComponent<SpriteRenderer>().material;
 		Assert.Equal(Time.time * 0.5f, sky.mainTextureOffset.x, 3);
+		// backgrounds of two widths are laid again side by side
+		PoolManager.instance.prefabs.Find(p => p.name == "background_trees").GetComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(1536, 512), new Rect(0, 0, 1536, 512), new Vector2(0.5f, 0.5f));
+		List<GameObject> before = Player.objects.ToList();
+		DetailsManager.instance.OnResetGame();
+		Player.Run(1);
+		List<Transform> laid = Player.objects.Where(go => go.name.StartsWith("background") && !before.Contains(go)).Select(go => go.transform).OrderBy(t => t.position.x).ToList();
+		Assert.Contains(laid, t => t.GetComponent<SpriteRenderer>().sprite.texture.width == 1536);
+		for(int i = 1; i < laid.Count; i++){
+			float widths = (laid[i - 1].GetComponent<SpriteRenderer>().sprite.texture.width + laid[i].GetComponent<SpriteRenderer>().sprite.texture.width) / 200f;
+			Assert.Equal(widths, laid[i].position.x - laid[i - 1].position.x, 3);
+		}
 	}
 
 	[Fact]

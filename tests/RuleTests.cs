@@ -39,6 +39,11 @@ public class RuleTests : GameTest {
 		Assert.Equal(2, piece.rowSize);
 		Aim(30, new int[,] { { 1, 1 }, { 1, 1 } });
 		Assert.False(HUDController.instance.rotateButton.activeSelf);
+		// at the grid's right end a piece that would grow past it is not rotated
+		piece = Aim(Grid.tamX - 1, new int[,] { { 1, 1, 1, 1 } });
+		Do("click rotateButton");
+		Assert.Equal(1, piece.columnSize);
+		Assert.DoesNotContain("Exception", log.ToString());
 	}
 
 	[Fact]
@@ -58,6 +63,22 @@ public class RuleTests : GameTest {
 		Assert.False(Grid.columns[31].blocks[5].busy);
 	}
 
+	// A piece moved sideways lands on its new column, not at the height it was aimed at.
+	[Fact]
+	public void PieceMovedSidewaysLandsOnItsNewColumn(){
+		Play();
+		SetTop(31, 8);
+		PieceBehaviour piece = Aim(32, new int[,] { { 1, 1, 1, 1 } });
+		piece.OnMove(PiecesController.SwipeDirection.Left);
+		Assert.Equal(9, piece.targetYPos);
+		piece.OnMove(PiecesController.SwipeDirection.Right);
+		int busy = Grid.columns.Sum(c => c.blocks.Count(b => b.busy));
+		Do("click setPieceButton");
+		Player.Run(1);
+		Assert.Equal(busy + 4, Grid.columns.Sum(c => c.blocks.Count(b => b.busy)));
+		Assert.Equal(8, Top(32));
+	}
+
 	// Stacks higher than the screen shows: each piece still lands on top and adds all four of its blocks.
 	[Fact]
 	public void PiecesDroppedOnOneColumnStackOnEachOther(){
@@ -73,7 +94,7 @@ public class RuleTests : GameTest {
 	}
 
 	[Fact]
-	public void PieceOverTheCharacterIsRefused(){
+	public void PieceOverTheCharacterIsRefusedAndJustBehindItIsSet(){
 		Play();
 		Aim(Character.columnID, L);
 		int busy = Grid.columns.Sum(c => c.blocks.Count(b => b.busy));
@@ -81,6 +102,13 @@ public class RuleTests : GameTest {
 		Player.Run(0.7f);
 		Assert.Equal(busy, Grid.columns.Sum(c => c.blocks.Count(b => b.busy)));
 		Assert.Equal("negativeSound", AudioManager.instance.source.lastClip.name);
+		// the character stops to eat; the piece's right column is the one just behind it
+		Game.GiveApple();
+		Player.Run(1);
+		Aim(Character.columnID - L.GetLength(0), L);
+		Do("click setPieceButton");
+		Player.Run(0.7f);
+		Assert.Equal(busy + 4, Grid.columns.Sum(c => c.blocks.Count(b => b.busy)));
 	}
 
 	[Fact]

@@ -47,7 +47,6 @@ public class DetailsManager : MonoBehaviour {
 				Texture2D spriteTexture = bg_instance.GetComponent<SpriteRenderer>().sprite.texture;
 				Vector3 spriteSize = new Vector3(spriteTexture.width / 100.0f, spriteTexture.height / 100.0f, 0.0f) * bg_instance.transform.localScale.x;
 				float blockAmount = spriteSize.x / GridController.instance.blockSize.x;
-				lastWidth = spriteSize.x;
 				lastBlock += blockAmount;
 				if(lastBackground != null){
 					bg_instance.transform.position = new Vector3(lastBackground.position.x + lastWidth / 2 + spriteSize.x / 2, height, bg_depth);
@@ -55,6 +54,7 @@ public class DetailsManager : MonoBehaviour {
 					bg_instance.transform.position = new Vector3( -10, height, bg_depth);
 				}
 				lastBackground = bg_instance.transform;
+				lastWidth = spriteSize.x;
 			}
 			yield return null;
 		}

@@ -233,6 +233,7 @@ public class PieceBehaviour : MonoBehaviour {
 				{
 					piece.position += Vector3.right * GridController.instance.blockSize.x;
 				}
+				ChangeColumn(leftCornerBlock.xPos);
 			}
 
 			break;
@@ -249,6 +250,7 @@ public class PieceBehaviour : MonoBehaviour {
 				{
 					piece.position += Vector3.left * GridController.instance.blockSize.x;
 				}
+				ChangeColumn(leftCornerBlock.xPos);
 			}
 
 			break;
@@ -261,6 +263,7 @@ public class PieceBehaviour : MonoBehaviour {
 	public void OnRotate ()
 	{
 		if (pState != PieceState.Rotating) return;
+		if (!GridController.instance.InsideGrid(columnID + rowSize - 1, leftCornerBlock.yPos)) return;
 
 		array = RotateMatrixCounterClockwise(array);
 
@@ -298,6 +301,7 @@ public class PieceBehaviour : MonoBehaviour {
 
 	public void MoveDown ()
 	{
+		if (prev_pieces.Count == 0) return;
 		AudioManager.instance.PlayClip("swipe");
 		GridController.instance.lastColumn = columnID;
 		pState = PieceState.Falling;
@@ -359,7 +363,7 @@ public class PieceBehaviour : MonoBehaviour {
 		GameObject prefab = PoolManager.Spawn(GridController.instance.currentTerrain.effectName, effectPosition).gameObject;
 		ParticleSystem particles = prefab.GetComponent<ParticleSystem>();
 
-		if (Controller2D.instance.columnID >= leftCornerBlock.xPos && Controller2D.instance.columnID <= leftCornerBlock.xPos + columnSize)
+		if (Controller2D.instance.columnID >= leftCornerBlock.xPos && Controller2D.instance.columnID < leftCornerBlock.xPos + columnSize)
 		{
 			AudioManager.instance.PlayClip("negativeSound");
 		}
