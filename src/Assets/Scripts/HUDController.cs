@@ -57,7 +57,7 @@ public class HUDController : MonoBehaviour
 	{
 		PieceBehaviour currentPiece = GridController.instance.currentPiece;
 
-		bool allZeros = true; 
+		bool isSquare = true; 
 
 		if (currentPiece.columnSize == currentPiece.rowSize)
 		{
@@ -66,16 +66,16 @@ public class HUDController : MonoBehaviour
 				for (int j = 0; j < currentPiece.rowSize; j++)
 				{
 					if (currentPiece.array[i,j] == 0) 
-						allZeros = false; 
+						isSquare = false; 
 				}
 			}
 		}
 		else 
 		{
-			allZeros = false; 
+			isSquare = false; 
 		}
 
-		NGUITools.SetActive(rotateButton, !allZeros);
+		NGUITools.SetActive(rotateButton, !isSquare);
 	}
 
 	public void ShowNewRecordLabel ()

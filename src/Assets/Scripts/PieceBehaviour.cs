@@ -183,7 +183,7 @@ public class PieceBehaviour : MonoBehaviour {
 		foreach (Transform item in pieces) {
 			WorldPiece piece = item.GetComponent<WorldPiece>();
 
-			int lastPixel = rowSize - 1;
+			int topRow = rowSize - 1;
 			bool top = false;
 
 			for (int h = rowSize - 1; h >=0; h --)
@@ -192,10 +192,10 @@ public class PieceBehaviour : MonoBehaviour {
 				{
 					break;
 				}
-				else lastPixel--;
+				else topRow--;
 			}
 
-			if (piece.row == lastPixel)
+			if (piece.row == topRow)
 			{
 				item.GetComponent<SpriteRenderer>().sprite = GridController.instance.currentTerrain.grass;
 			}
