@@ -105,9 +105,7 @@ public static class Scenes {
 		Obj("skinSprite", skin).AddComponent<SpriteRenderer>();
 		pool.prefabs.AddRange(new[] { tetrisPiece, skin, Prefab("cloud", pool.gameObject), Prefab("prev_piece", pool.gameObject), Prefab("apple", pool.gameObject), Prefab("bird", pool.gameObject) });
 		foreach(string effect in new[] { "apple_effect", "landing_effect" }){
-			GameObject prefab = Obj(effect, pool.gameObject, false);
-			prefab.AddComponent<ParticleSystem>();
-			pool.prefabs.Add(prefab);
+			pool.prefabs.Add(Obj(effect, pool.gameObject, false));
 		}
 		foreach(string background in new[] { "background_hills", "background_trees" }){
 			GameObject prefab = Obj(background, pool.gameObject, false);

@@ -100,8 +100,6 @@ namespace UnityEngine {
 
 	public class Rigidbody2D : Component {}
 
-	public class ParticleSystem : Component {}
-
 	public class Material {
 		public Vector2 mainTextureOffset;
 	}

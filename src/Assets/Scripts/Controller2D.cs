@@ -145,12 +145,12 @@ public class Controller2D : MonoBehaviour {
           Vector3  pos2 = Vector3.Lerp(pos, finalPos, timer / lerpTime);
           if(posType == PositionType.Climb){
             float height = climbCurve.Evaluate(heightTimer/lerpTime);
-            float v = height * GridController.instance.blockSize.y / 1;
+            float v = height * GridController.instance.blockSize.y;
             pos2.y = pos.y + v;
             transform.position = pos2;
           }else if(posType == PositionType.JumpDown){
             float height = jumpDownCurve.Evaluate(heightTimer/lerpTime);
-            float v = height * GridController.instance.blockSize.y / 1;
+            float v = height * GridController.instance.blockSize.y;
             pos2.y = pos.y + v;
            transform.position = pos2;
           }else if(posType == PositionType.Fall){
@@ -216,7 +216,7 @@ public class Controller2D : MonoBehaviour {
   }
   
   public PositionType GetNextPosition(Vector3 currPos, Vector3 checkDir){
-    RaycastHit2D hit = Physics2D.Raycast((Vector2 )(currPos + checkDir), Vector2.down);
+    RaycastHit2D hit = Physics2D.Raycast(currPos + checkDir, Vector2.down);
     if(hit.collider == null || hit.point.y < currPos.y - GridController.instance.blockSize.x * 2 * 0.9f){
       return PositionType.Fall;    
     }else if(hit.point.y > currPos.y + GridController.instance.blockSize.y){

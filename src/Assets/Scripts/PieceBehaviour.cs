@@ -184,7 +184,6 @@ public class PieceBehaviour : MonoBehaviour {
 			WorldPiece piece = item.GetComponent<WorldPiece>();
 
 			int topRow = rowSize - 1;
-			bool top = false;
 
 			for (int h = rowSize - 1; h >=0; h --)
 			{
@@ -360,8 +359,7 @@ public class PieceBehaviour : MonoBehaviour {
 		effectPosition.y -= GridController.instance.blockSize.y * 0.5f;
 		effectPosition.z = -5;
 
-		GameObject prefab = PoolManager.Spawn(GridController.instance.currentTerrain.effectName, effectPosition).gameObject;
-		ParticleSystem particles = prefab.GetComponent<ParticleSystem>();
+		PoolManager.Spawn(GridController.instance.currentTerrain.effectName, effectPosition);
 
 		if (Controller2D.instance.columnID >= leftCornerBlock.xPos && Controller2D.instance.columnID < leftCornerBlock.xPos + columnSize)
 		{

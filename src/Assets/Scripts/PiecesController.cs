@@ -63,7 +63,7 @@ public class PiecesController : MonoBehaviour
         movedPiece = false;
         currentPiece = GridController.instance.currentPiece;
         startMovePosition = SmoothCamera.instance.touchPosition;
-        minSwipeDistance = startMinSwipeDistance * ((float)Screen.width / (float)Screen.height);
+        minSwipeDistance = startMinSwipeDistance * ((float)Screen.width / Screen.height);
     }
 
     public void OnDragging()
@@ -98,8 +98,7 @@ public class PiecesController : MonoBehaviour
     public SwipeDirection GetSwipeDirection()
     {
         Vector2 pos = Camera.main.ScreenToViewportPoint(SmoothCamera.instance.touchPosition);
-        Vector2 pos2 = Vector2.zero;
-        pos2 = Camera.main.ScreenToViewportPoint(startMovePosition);
+        Vector2 pos2 = Camera.main.ScreenToViewportPoint(startMovePosition);
 
         SwipeDirection retorno = SwipeDirection.None;
 

@@ -16,7 +16,7 @@ public class SkinWindow : MonoBehaviour {
     public void Config(ShopItem item)
     {
 
-        nameLabel.text = item.name.ToString();
+        nameLabel.text = item.name;
         GoogleSkuInfo gsku = IAPManager.instance.skus.Find(sk => sk.productId.Equals("com.sybevel.skin" + item.id.ToString()));
 
         if (gsku != null)

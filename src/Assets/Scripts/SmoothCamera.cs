@@ -84,7 +84,7 @@ public class SmoothCamera : MonoBehaviour
     {
         get
         {
-            return (Vector3)Input.GetTouch(0).position;
+            return Input.GetTouch(0).position;
         }
     }
 
