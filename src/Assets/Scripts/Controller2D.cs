@@ -81,7 +81,7 @@ public class Controller2D : MonoBehaviour {
       Destroy(gameObject.GetComponent<Rigidbody2D>());
     }
     columnID = 1;
-    Block initialBlock = GridController.instance.columns[columnID].blocks[5];    
+    Block initialBlock = GridController.instance.columns[columnID].blocks[GridController.groundHeight];    
     Vector3 pos = initialBlock.position;
     transform.position = pos;
     transform.rotation = Quaternion.identity;

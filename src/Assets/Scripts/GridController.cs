@@ -23,7 +23,7 @@ public class GridController : MonoBehaviour {
 	public float appleChance = 0.05f;
 
 	// Rows 0 to 4 are ground: the character walks on row 5.
-	const int groundHeight = 5;
+	public const int groundHeight = 5;
 
 	bool tutorialMode;
 	bool creatingPieces;

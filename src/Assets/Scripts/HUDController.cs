@@ -291,7 +291,7 @@ public class HUDController : MonoBehaviour
 		PlayForwardTweenOf(applesButton);
 		messages[0].ShowTutorialMessage();
 
-		while (currentTutorial == 0)
+		while (currentTutorial == (int)TutorialBlock.TutorialStep.GiveApple)
 		{
 			yield return null;
 		}

@@ -274,7 +274,7 @@ public class ShopManager : MonoBehaviour
         {
             GameObject skin = PoolManager.Spawn("skin").gameObject;
 
-            Vector3 pos = GridController.instance.columns[8 + Mathf.RoundToInt(i * skinRate)].blocks[5].position - Vector3.up * (GridController.instance.blockSize.y/2);
+            Vector3 pos = GridController.instance.columns[8 + Mathf.RoundToInt(i * skinRate)].blocks[GridController.groundHeight].position - Vector3.up * (GridController.instance.blockSize.y/2);
             skin.transform.position = pos;
 
             items[i].trans = skin.transform;
